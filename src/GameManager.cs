@@ -48,6 +48,7 @@ public class GameManager : MonoBehaviour
     
     public void ChangeVolume(float value)
     {
+        generalVolume = value;
         // Only sources present right now are changed; sources spawned later keep their own volume.
         AudioSource[] source = FindObjectsOfType<AudioSource>();
 
