@@ -251,7 +251,7 @@ public enum KeyCode
 public static class Input
 {
     internal static HashSet<KeyCode> down = new();
-    private static HashSet<KeyCode> held = down;
+    private static HashSet<KeyCode> held = new();
 
     // Pressed in the next frame and held until the next call.
     public static void SetKeys(params KeyCode[] keys)

@@ -82,13 +82,14 @@ public static class Physics
         {
             body.Fall(Time.deltaTime, colliders);
         }
+        var bodies = colliders.Where(c => c.GetComponent<Rigidbody>()).ToHashSet();
         var now = new HashSet<(Collider, Collider)>();
         for (int i = 0; i < colliders.Count; i++)
         {
             for (int j = i + 1; j < colliders.Count; j++)
             {
                 var (a, b) = (colliders[i], colliders[j]);
-                if (a.gameObject != b.gameObject && (a.GetComponent<Rigidbody>() || b.GetComponent<Rigidbody>()) && a.bounds.Touches(b.bounds))
+                if (a.gameObject != b.gameObject && (bodies.Contains(a) || bodies.Contains(b)) && a.bounds.Touches(b.bounds))
                 {
                     now.Add((a, b));
                 }
