@@ -4,12 +4,18 @@ using UnityEngine.SceneManagement;
 public class GameManager : MonoBehaviour
 {
     public static float generalVolume = 1f;
+    private static GameManager kept;
 
     private void OnEnable()
     {
         // Keeps this object across scene loads, so the static volume survives a restart or menu
         // change.
         DontDestroyOnLoad(gameObject);
+        if (kept && kept != this)
+        {
+            Destroy(kept.gameObject);
+        }
+        kept = this;
     }
 
     public static void ChangeResolution(int resolutionIndex)

@@ -3,6 +3,7 @@ using UnityEngine;
 public class PauseMenu : MonoBehaviour
 {
     private bool paused;
+    private float scale;
 
     public GameObject Options;
     public GameObject Pause;
@@ -27,11 +28,12 @@ public class PauseMenu : MonoBehaviour
 
             if (paused)
             {
+                scale = Time.timeScale;
                 Time.timeScale = 0;
             }
             else
             {
-                Time.timeScale = 1;
+                Time.timeScale = scale;
             }
         }
     }

@@ -68,7 +68,7 @@ public class PlayerCont : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (alive)
+        if (alive && Time.timeScale > 0)
         {
             CharMove();
         }
@@ -111,6 +111,7 @@ public class PlayerCont : MonoBehaviour
     public void Die()
     {
         alive = false;
+        GameObject.FindGameObjectWithTag("Time").GetComponent<FinalTimer>().enabled = false;
         anim.SetBool("Death", true);
         // Knocks the body up and back, a quarter of jump force backward.
         rb.velocity += new Vector3(0, jumpForce, -(jumpForce/4));

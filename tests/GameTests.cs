@@ -189,7 +189,7 @@ public class GameTests
         Play(2);
         Assert.Matches(@"^Your final time is: \d+\.\d seconds!$", Object.FindObjectsOfType<Text>()[^1].text);
         Assert.Equal(0, Time.timeScale);
-        // Were the spawner still going, its next increment would set the pieces moving again.
+        // A spawner still going would set the pieces moving again.
         Time.timeScale = 1;
         Play(550);
         Assert.All(pieces, p => Assert.Equal(0, p.speed));

@@ -109,17 +109,18 @@ public class GameObject : Object
 
     public static GameObject[] FindGameObjectsWithTag(string tag) => Live().Where(g => g.tag == tag).ToArray();
 
-    public void SendMessage(string methodName, object value = null)
+    public void SendMessage(string methodName, object value)
     {
         foreach (var b in components.OfType<MonoBehaviour>().ToList())
         {
-            b.Call(methodName, value == null ? new object[0] : new[] { value });
+            b.Call(methodName, value);
         }
     }
 }
 
 public class Component : Object
 {
+    public bool enabled = true;
     public GameObject gameObject { get; internal set; }
     public Transform transform => gameObject.transform;
     public string tag => gameObject.tag;
@@ -236,7 +237,7 @@ public static class Time
             b.started = true;
             b.Call("Start");
         }
-        foreach (var b in scripts.Where(b => b.gameObject.activeInHierarchy))
+        foreach (var b in scripts.Where(b => b.enabled && b.gameObject.activeInHierarchy))
         {
             b.Call(message);
         }

@@ -28,7 +28,6 @@ public struct Bounds
 // A box centred on its object.
 public class Collider : Component
 {
-    public bool enabled = true;
     public bool isTrigger;
     public Vector3 size;
     public Bounds bounds => new Bounds { center = transform.position, size = size };

@@ -31,8 +31,6 @@ public struct Quaternion
 {
     public Vector3 eulerAngles;
 
-    public static Quaternion identity => default;
-
     public static Quaternion Euler(Vector3 euler) => new Quaternion { eulerAngles = new Vector3(Wrap(euler.x), Wrap(euler.y), Wrap(euler.z)) };
 
     private static float Wrap(float angle) => (angle % 360 + 360) % 360;
@@ -87,7 +85,6 @@ public class Material : Object
 
 public class Renderer : Component
 {
-    public bool enabled = true;
     public Material material = new Material();
 }
 
