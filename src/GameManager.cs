@@ -56,9 +56,7 @@ public class GameManager : MonoBehaviour
     {
         generalVolume = value;
         // Only sources present right now are changed; sources spawned later keep their own volume.
-        AudioSource[] source = FindObjectsOfType<AudioSource>();
-
-        foreach (var s in source)
+        foreach (var s in FindObjectsOfType<AudioSource>())
         {
             s.volume = value;
         }

@@ -167,9 +167,7 @@ public class PlayerCont : MonoBehaviour
         coinUI.text = coinCount.ToString();
         StartCoroutine(CameraLerp());
 
-        GameObject[] floors = GameObject.FindGameObjectsWithTag("Floor");
-
-        foreach (GameObject f in floors)
+        foreach (GameObject f in GameObject.FindGameObjectsWithTag("Floor"))
         {
             // flips parity picks which child is active: even shows child 0 before the swap, odd
             // shows child 1.
