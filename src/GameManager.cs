@@ -40,10 +40,10 @@ public class GameManager : MonoBehaviour
         SceneManager.LoadScene(sceneNum);
     }
 
-    public void ChangeScene(string sceneNam)
+    public void ChangeScene(string sceneName)
     {
         Time.timeScale = 1;
-        SceneManager.LoadScene(sceneNam);
+        SceneManager.LoadScene(sceneName);
     }
 
     public void RestartScene()

@@ -42,7 +42,7 @@ public class PlayerCont : MonoBehaviour
 
     private bool ghost;
 
-    List<Material> temp;
+    List<Material> materials;
 
     // Start is called before the first frame update
     void Start()
@@ -54,14 +54,14 @@ public class PlayerCont : MonoBehaviour
 
         StartCoroutine(InitDelay());
 
-        temp = new List<Material>();
+        materials = new List<Material>();
         foreach (Renderer r in transform.GetChild(0).GetComponentsInChildren<Renderer>())
         {
 
             Debug.Log(r.name);
             // Materials are cached in child order; SpendCoins restores them by the same order, so
             // the renderer set must not change.
-            temp.Add(r.material);
+            materials.Add(r.material);
         }
     }
 
@@ -157,7 +157,7 @@ public class PlayerCont : MonoBehaviour
             int index = 0;
             foreach (Renderer r in transform.GetChild(0).GetComponentsInChildren<Renderer>())
             {
-                r.material = temp[index];
+                r.material = materials[index];
                 index+=1;
             }
         }
