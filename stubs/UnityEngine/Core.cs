@@ -8,7 +8,7 @@ namespace UnityEngine;
 
 public class Object
 {
-    internal const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+    internal const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     private string ownName;
     internal bool destroyed;
 
@@ -34,7 +34,7 @@ public class Object
         // Fields that point inside the original point at their copies.
         foreach (var c in map.Values.OfType<Component>())
         {
-            foreach (var f in c.GetType().GetFields(Fields))
+            foreach (var f in c.GetType().GetFields(Members))
             {
                 if (f.GetValue(c) is Object o && map.TryGetValue(o, out var n))
                 {
@@ -42,7 +42,7 @@ public class Object
                 }
             }
         }
-        copy.transform.p = null;
+        copy.transform.parent = null;
         Transform.roots.Add(copy.transform);
         copy.transform.position = position;
         copy.transform.rotation = rotation;
@@ -71,7 +71,7 @@ public class GameObject : Object
 
     public string tag = "Untagged";
     public bool activeSelf { get; private set; } = true;
-    public bool activeInHierarchy => activeSelf && !destroyed && (transform.p == null || transform.p.gameObject.activeInHierarchy);
+    public bool activeInHierarchy => activeSelf && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
     public Transform transform => (Transform)components[0];
 
     public GameObject(string name)
@@ -133,7 +133,7 @@ public class Component : Object
 public class Transform : Component
 {
     internal static List<Transform> roots = new();
-    internal Transform p;
+    internal Transform parent;
     internal List<Transform> children = new();
 
     public Vector3 localPosition;
@@ -141,16 +141,16 @@ public class Transform : Component
 
     public Vector3 position
     {
-        get => p == null ? localPosition : p.position + localPosition;
-        set => localPosition = p == null ? value : value - p.position;
+        get => parent == null ? localPosition : parent.position + localPosition;
+        set => localPosition = parent == null ? value : value - parent.position;
     }
-    internal List<Transform> Siblings => p == null ? roots : p.children;
+    internal List<Transform> Siblings => parent == null ? roots : parent.children;
 
     public void SetParent(Transform parent)
     {
         var world = position;
         Siblings.Remove(this);
-        p = parent;
+        this.parent = parent;
         Siblings.Add(this);
         position = world;
     }
@@ -167,7 +167,7 @@ public class MonoBehaviour : Component
 
     internal void Call(string methodName, params object[] args)
     {
-        GetType().GetMethods(Fields).FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length)?.Invoke(this, args);
+        GetType().GetMethods(Members).FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length)?.Invoke(this, args);
     }
 
     internal void Wake()
